@@ -1,0 +1,14 @@
+namespace Zenmetor.ContractKiller3.Game.Server
+{
+	public class Coord
+	{
+		public int x;
+		public int y;
+
+		public Coord(int x, int y)
+		{
+			this.x = x;
+			this.y = y;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace Zenmetor.ContractKiller3.HUD
+{
+	public enum HUDState
+	{
+		Normal,
+		Zoomed,
+		ZoomedSyncPvP,
+		FinalSequence
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Zenmetor.Destructible
+{
+	public interface IWeapon
+	{
+		GameObject gameObject { get; }
+	}
+}
