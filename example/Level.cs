@@ -24,7 +24,7 @@ public class Level
 		{
 			level.enemies[i] = new GameObject("Enemy" + (i + 1)).AddComponent<Unit>();
 			level.enemies[i].transform.position = new Vector3(4 * i - 2, 0, 10 + 5 * i);
-			level.enemies[i].frontline = 1 + i;
+			level.enemies[i].frontline = 2 + 2 * i;
 			level.room.UnitController.Units.Add(level.enemies[i]);
 		}
 		level.nodes = new PlayerNode[3];
@@ -32,7 +32,7 @@ public class Level
 		{
 			level.nodes[i] = new GameObject("Node" + (char)('A' + i)).AddComponent<PlayerNode>();
 			level.nodes[i].transform.position = new Vector3(3 * i, 0, 0);
-			level.nodes[i].Frontline = 3 - i;
+			level.nodes[i].Frontline = 1 + i;
 		}
 		Link(level.nodes[0], level.nodes[1]);
 		Link(level.nodes[0], level.nodes[2]);
