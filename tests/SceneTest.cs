@@ -1,12 +1,23 @@
 using System;
+using System.Threading;
 using UnityEngine;
 using Xunit;
+using Zenmetor.AOps;
 using Zenmetor.ContractKiller3;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public abstract class SceneTest : IDisposable
 {
+	protected static void RunUntil(IOperation operation)
+	{
+		for (int frame = 0; frame < 1000 && !operation.isFinished; ++frame)
+		{
+			EngineLoop.RunFrame();
+			Thread.Sleep(5);
+		}
+	}
+
 	public void Dispose()
 	{
 		EngineLoop.Clear();
