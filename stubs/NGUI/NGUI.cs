@@ -4,25 +4,17 @@ using UnityEngine;
 
 public class UIRect : MonoBehaviour
 {
-	bool _parentFound;
-	UIRect _parent;
+	public UIRect parent { get; private set; }
 
-	public UIRect parent
+	void Awake() => ParentHasChanged();
+
+	public void ParentHasChanged()
 	{
-		get
-		{
-			if (!_parentFound)
-			{
-				_parentFound = true;
-				_parent = null;
-				for (var t = transform.parent; t != null && _parent == null; t = t.parent)
-					_parent = t.GetComponent<UIRect>();
-			}
-			return _parent;
-		}
+		parent = null;
+		for (var t = transform.parent; t != null && parent == null; t = t.parent)
+			parent = t.GetComponent<UIRect>();
 	}
 
-	public void ParentHasChanged() => _parentFound = false;
 	public void ResetAnchors() => ParentHasChanged();
 }
 
