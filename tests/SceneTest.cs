@@ -18,7 +18,7 @@ public abstract class SceneTest : IDisposable
 		}
 	}
 
-	public void Dispose()
+	public virtual void Dispose()
 	{
 		EngineLoop.Clear();
 		PrototypeGame.Mission.IsSyncPVP = false;
