@@ -74,6 +74,7 @@ public class OperationTests : SceneTest
 		Assert.IsType<OperationCanceledException>(slow.exception);
 		RunUntil(new ThreadOperation(() => Thread.Sleep(150)));
 		Assert.Equal(0, slow.result);
+		Assert.Single(Env.crittercism.breadcrumbs, "thread_func_finished_with_result");
 	}
 
 	[Fact]
@@ -141,6 +142,10 @@ public class OperationTests : SceneTest
 		RunUntil(request);
 		Assert.True(request.isFinished);
 		Assert.IsType<WebException>(request.exception);
+
+		var cancelled = HTTPRequestOperation.Create($"http://127.0.0.1:{FreePort()}/", "GET");
+		cancelled.Cancel();
+		Assert.IsType<OperationCanceledException>(cancelled.exception);
 	}
 
 	[Fact]

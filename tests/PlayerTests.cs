@@ -130,7 +130,9 @@ public class PlayerTests : SceneTest
 		Assert.Contains(Playing(), s => s.clip.name == "scope_zoom");
 		sounds.Stop(PlayerSounds.Sound.ZoomSlide);
 		EngineLoop.RunFrame();
-		Assert.Equal(before + 8, Object.FindObjectsOfType<AudioSource>().Length);
+		Assert.DoesNotContain(Playing(), s => s.clip.name == "scope_zoom");
+		sounds.Play(PlayerSounds.Sound.ZoomSlide);
+		Assert.Contains(Playing(), s => s.clip.name == "scope_zoom");
 		sounds.Release();
 		EngineLoop.RunFrame();
 		Assert.Equal(before, Object.FindObjectsOfType<AudioSource>().Length);

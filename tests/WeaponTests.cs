@@ -67,7 +67,7 @@ public class WeaponTests : SceneTest, MessageConsumableIconShow.ISubscriber, Mes
 		controller.StartUsing(CountableItemType.law_rocket, null);
 		EngineLoop.RunFrame();
 		Assert.Equal(new[] { "Enemy1 False", "Enemy2 True" }, Take());
-		Assert.False(Object.FindObjectsOfType<BallisticTrajectory>().Single().IsActive());
+		Assert.True(Object.FindObjectsOfType<BallisticTrajectory>().Single().IsActive());
 
 		var other = new GameObject("Other").AddComponent<Room>();
 		other.consumables.Add(CountableItemType.law_rocket);
@@ -138,6 +138,9 @@ public class WeaponTests : SceneTest, MessageConsumableIconShow.ISubscriber, Mes
 
 		pistol.Shoot();
 		Assert.True(hands.Animation.IsPlaying("Shot"));
+		hands.Animation.Play("Idle");
+		rifle.Shoot();
+		Assert.True(hands.Animation.IsPlaying("Idle"));
 		behaviour.ReattachWeaponToThirdPerson();
 		Assert.Equal(PlayerWeaponBehaviour.WeaponViewState.ThirdPerson, behaviour.ViewState);
 		Assert.Equal("weaponHandPos", pistol.transform.parent.name);

@@ -70,7 +70,7 @@ namespace Zenmetor.ContractKiller3
 
         public void Stop(Sound sound)
         {
-            _sounds[sound].Dispose();
+            _sounds[sound].Stop();
         }
 
         private void AddSound(Sound sound, string paramName)

@@ -202,7 +202,7 @@ namespace Zenmetor.ContractKiller3
             }
             else
             {
-                _trajectory.Hide();
+                _trajectory.Show();
             }
         }
 

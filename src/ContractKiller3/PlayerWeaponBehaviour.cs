@@ -123,9 +123,9 @@ namespace Zenmetor.ContractKiller3
 		{
 			set
 			{
-				if (_oldWeapon != null)
+				if (weapon != null)
 				{
-					(_oldWeapon as PlayerWeapon).ShotOccured -= OnShotOccured;
+					(weapon as PlayerWeapon).ShotOccured -= OnShotOccured;
 				}
 
 				// Captured through the getter before the base setter replaces it, so both change
@@ -268,12 +268,13 @@ namespace Zenmetor.ContractKiller3
 		private void CheckLayerTransitionTagEnd(int tagID)
 		{
 			// The end of any other tag after the start means the switch state was left. The end
-			// handler removes itself, and the weapon setter adds it again for the next switch.
+			// handler removes both handlers, and the weapon setter adds them again for the next switch.
 			if (tagID != CHANGE_WEAPON_START_TAG_ID)
 			{
 				if (_startSwitching)
 				{
 					_startSwitching = false;
+					_animationBehaviour.baseLayerTransitionTagEventStart -= CheckLayerTransitionTagStart;
 					_animationBehaviour.baseLayerTransitionTagEventEnd -= CheckLayerTransitionTagEnd;
 				    if (_animationBehaviour.BaseLayerAction == CHANGE_WEAPON_ACTION_ID)
 				    {

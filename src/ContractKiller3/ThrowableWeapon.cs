@@ -122,6 +122,11 @@ namespace Zenmetor.ContractKiller3
 			gameObject.SetActive(false);
 		}
 
+		public void Show()
+		{
+			gameObject.SetActive(true);
+		}
+
 		public bool IsActive()
 		{
 			return gameObject.activeSelf;

@@ -37,7 +37,8 @@ namespace Zenmetor.ContractKiller3.AOps {
 
 		protected override void CancelImplementation() {
 			if (!isFinished) {
-				// Dispose closes any wait handle and raises finished on the main thread.
+				// Dispose closes any wait handle and drops the finished listeners, so the worker's end
+				// no longer reaches this operation.
 				_future.Dispose();
 				FinishWithException(new OperationCanceledException());
 			}
@@ -130,6 +131,8 @@ namespace Zenmetor.ContractKiller3.AOps {
 						_mre = null;
 					} else {
 						_mre.WaitOne();
+						_mre.Close();
+						_mre = null;
 					}
 				}
 				if (_except != null) {
@@ -144,10 +147,7 @@ namespace Zenmetor.ContractKiller3.AOps {
 				_mre.Close();
 				_mre = null;
 			}
-
-			Env.callbackPump.CallOnMainThread(() => {
-				LangUtils.InvokeEvent(_finished);
-			});
+			_finished = null;
 		}
 	}
 
@@ -252,6 +252,7 @@ namespace Zenmetor.ContractKiller3.AOps {
 			/// </summary>
 			private volatile bool _isFinished;
 			private static readonly char[] headerSeparator = {':'};
+			private readonly object _lock = new object();
 			private HttpWebRequest _request;
 			private HttpWebResponse _response;
 			private Stream _responseStream;
@@ -277,8 +278,7 @@ namespace Zenmetor.ContractKiller3.AOps {
 			}
 
 			private void DownloadThreadRoutine() {
-				// A fresh stream for each run; it is also the lock object shared by the read loop
-				// and Cancel.
+				// A fresh stream for each run.
 				downloadedData = new MemoryStream();
 				headers = null;
 				exception = null;
@@ -336,7 +336,7 @@ namespace Zenmetor.ContractKiller3.AOps {
 						read = _responseStream.Read(buffer, 0, BUFFER_SIZE);
 						// Shares the lock with Cancel, so a chunk is either fully stored or the
 						// loop stops once cancelled.
-						lock (downloadedData) {
+						lock (_lock) {
 							if (!_isFinished) {
 								bytesRead += read;
 								downloadedData.Write(buffer, 0, read);
@@ -418,7 +418,7 @@ namespace Zenmetor.ContractKiller3.AOps {
 			}
 
 			public void Cancel() {
-				lock (downloadedData) {
+				lock (_lock) {
 					CancelWithException(new OperationCanceledException());
 				}
 			}
