@@ -13,10 +13,10 @@ namespace Zenmetor.ContractKiller3
         public static PlayerUnit LoadPlayer()
         {
             var id = Env.play.rules.gameState.Inventory.GetEquippedBodySkin();
-            var skinComp = Env.play.reference.Get<PlayerBodySkinRef>(id);
-            Env.voiceover.InitForSkin(skinComp);
-            var playerCarcass = Utils.LoadAndInstantiate(skinComp.carcassPrefab);
-            var rendererGO = Utils.LoadAndInstantiate(skinComp.rendererPrefab);
+            var skinRef = Env.play.reference.Get<PlayerBodySkinRef>(id);
+            Env.voiceover.InitForSkin(skinRef);
+            var playerCarcass = Utils.LoadAndInstantiate(skinRef.carcassPrefab);
+            var rendererGO = Utils.LoadAndInstantiate(skinRef.rendererPrefab);
             // The renderer instance is destroyed at the end of this method, so only the carcass is
             // returned.
             BonesReplacer.ReplaceBones(rendererGO, playerCarcass, BonesReplacer.GetBonesMap(playerCarcass));

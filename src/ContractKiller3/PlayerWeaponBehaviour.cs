@@ -203,10 +203,10 @@ namespace Zenmetor.ContractKiller3
 		{
 			if (firstPersonBehaviour is IFirstPersonWeaponAttached)
 			{
-				var plaWeapon = weapon as PlayerWeapon;
-				Utils.PlaceUnder(plaWeapon.gameObject, (firstPersonBehaviour as IFirstPersonWeaponAttached).WeaponAttachment);
-				Utils.SetObjectLayer(plaWeapon.gameObject, LayerMask.NameToLayer("Ally"));
-				plaWeapon.Show();
+				var playerWeapon = weapon as PlayerWeapon;
+				Utils.PlaceUnder(playerWeapon.gameObject, (firstPersonBehaviour as IFirstPersonWeaponAttached).WeaponAttachment);
+				Utils.SetObjectLayer(playerWeapon.gameObject, LayerMask.NameToLayer("Ally"));
+				playerWeapon.Show();
 			}
 
 			ViewState = WeaponViewState.FirstPerson;
