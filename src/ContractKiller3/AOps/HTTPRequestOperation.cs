@@ -460,7 +460,7 @@ namespace Zenmetor.ContractKiller3.AOps {
 			var req = new Request(url, method, data, headers);
 			// Request failures are stored rather than thrown, so they are rethrown here to fail
 			// the func.
-			IFunc<Response> future = Catching.Catch<Response>(new ThreadFunc<Response>(() => {
+			return Catching.Catch<Response>(new ThreadFunc<Response>(() => {
 				req.Start();
 				if (req.exception != null) {
 					throw req.exception;
@@ -470,7 +470,6 @@ namespace Zenmetor.ContractKiller3.AOps {
 				req.Cancel();
 				return ex;
 			}).Done();
-			return future;
 		}
 	}
 
